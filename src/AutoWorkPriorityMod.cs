@@ -188,8 +188,7 @@ public class AutoWorkPriorityMod : Mod
             for (int i = 0; i < priorityLabels.Length; i++)
             {
                 int selected = priorityValues[i];
-                int idx = i; // local copy for closure
-                options.Add(new FloatMenuOption(priorityLabels[idx], () =>
+                options.Add(new FloatMenuOption(priorityLabels[i], () =>
                 {
                     // Choosing "Auto" removes the key instead of storing -1, so lookups fall
                     // through to the passion defaults.

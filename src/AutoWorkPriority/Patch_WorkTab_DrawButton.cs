@@ -37,9 +37,8 @@ namespace AutoWorkPriority
                     continue;
 
                 pawn.workSettings.EnableAndInitialize();
-                var allWorkTypes = DefDatabase<WorkTypeDef>.AllDefs;
 
-                foreach (var workType in allWorkTypes)
+                foreach (var workType in DefDatabase<WorkTypeDef>.AllDefs)
                 {
                     // Disabled work types keep whatever priority they had.
                     if (pawn.WorkTypeIsDisabled(workType))
