@@ -65,7 +65,6 @@ public class AutoWorkPrioritySettings : ModSettings
     private List<string> keysWorkingList;
     private List<int> valuesWorkingList;
 
-    // --- MODEL DEFINITION ---
     public class SkillPriorityRange : IExposable
     {
         public int minSkill = 0;
